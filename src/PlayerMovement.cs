@@ -162,7 +162,9 @@ public class PlayerMovement : MonoBehaviour
         {
             _rb.gravityScale = 1f;
             float currentSpeed = _isCrouching ? crouchSpeed : moveSpeed;
-            _rb.linearVelocity = new Vector2(_inputX * currentSpeed, _rb.linearVelocity.y);
+            // While knockback has control disabled, the push keeps its horizontal velocity.
+            if (_control.enabled)
+                _rb.linearVelocity = new Vector2(_inputX * currentSpeed, _rb.linearVelocity.y);
             
             // Footsteps: play when moving on the ground
             if (_isGrounded && !_isCrouching && Mathf.Abs(_inputX) > 0.1f)
@@ -462,8 +464,8 @@ public class PlayerMovement : MonoBehaviour
 
     private System.Collections.IEnumerator KnockbackFreeze(float duration)
     {
-        // Disabling PlayerControlMode does not stop PlayerMovement from calling it, so this does
-        // not block input.
+        // While PlayerControlMode is disabled, FixedUpdate leaves the horizontal velocity to the
+        // knockback push.
         _control.enabled = false;
         yield return new WaitForSeconds(duration);
         _control.enabled = true;
