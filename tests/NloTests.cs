@@ -1,0 +1,96 @@
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+public class NloTests : SceneTest
+{
+    [Fact]
+    public void NloController_MovesWithWasdOnlyAfterEnableControl()
+    {
+        var nlo = new GameObject("NLO").AddComponent<NLOController>();
+        Hold(KeyCode.D, 0.2f);
+        Assert.Equal(0f, nlo.transform.position.x);
+
+        nlo.EnableControl();
+        Hold(KeyCode.D, 0.2f);
+        Hold(KeyCode.W, 0.2f);
+        Assert.Equal(1f, nlo.transform.position.x, 3);
+        Assert.Equal(1f, nlo.transform.position.y, 3);
+        Hold(KeyCode.A, 0.4f);
+        Hold(KeyCode.S, 0.2f);
+        Assert.Equal(-1f, nlo.transform.position.x, 3);
+        Assert.Equal(0f, nlo.transform.position.y, 3);
+    }
+
+    static FlyingEnemySpawner Spawner(GameObject nlo)
+    {
+        GameObject prefab = Hidden("FlyingEnemy");
+        prefab.AddComponent<BoxCollider2D>().isTrigger = true;
+        prefab.AddComponent<Rigidbody2D>().isKinematic = true;
+        Add<FlyingEnemy>(prefab, ("speed", 10f));
+        var spawner = new GameObject("Spawner").AddComponent<FlyingEnemySpawner>();
+        spawner.flyingEnemyPrefab = prefab;
+        spawner.spawnInterval = 1f;
+        spawner.minY = -0.4f;
+        spawner.maxY = 0.4f;
+        spawner.nlo = nlo;
+        return spawner;
+    }
+
+    [Fact]
+    public void FlyingEnemies_SpawnOnTimer_DamageTheNlo_AndItsDeathEndsTheGame()
+    {
+        GameObject nlo = Box("NLO", 0f, 0f);
+        var damage = Add<NLODamage>(nlo, ("maxLives", 2));
+        nlo.AddComponent<PlayerFlicker>();
+        Spawner(nlo);
+        var text = new GameObject("NLOLives").AddComponent<TextMeshProUGUI>();
+        var livesUI = new GameObject("NLO_LivesUI").AddComponent<NLO_LivesUI>();
+        livesUI.nloDamage = damage;
+        livesUI.livesText = text;
+        var manager = new GameObject("GameManager").AddComponent<GameManager>();
+        manager.nloDamage = damage;
+        manager.gameOverPanel = new GameObject("GameOver");
+
+        Host.Run(1.1f);
+        FlyingEnemy enemy = Assert.Single(Object.FindObjectsByType<FlyingEnemy>(FindObjectsSortMode.None));
+        Assert.InRange(enemy.transform.position.x, 8.5f, 10f);
+        Assert.InRange(enemy.transform.position.y, -0.4f, 0.4f);
+        Assert.Equal("Lives: 2", text.text);
+
+        Host.Run(0.9f);
+        Assert.True(enemy == null);
+        Assert.Equal(1, damage.CurrentLives);
+        Assert.Equal("Lives: 1", text.text);
+        Assert.NotEqual(Vector3.zero.ToString(), nlo.transform.position.ToString());
+
+        Host.Run(1.2f);
+        Assert.Equal(0, damage.CurrentLives);
+        Assert.True(manager.gameOverPanel.activeSelf);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.False(text.gameObject.activeSelf);
+
+        damage.AddLife(5);
+        Assert.Equal(2, damage.CurrentLives);
+    }
+
+    [Fact]
+    public void EndingManager_AfterTheLevelDuration_StopsSpawningAndShowsThePanel()
+    {
+        FlyingEnemySpawner spawner = Spawner(Box("NLO", -50f, 0f));
+        var ending = new GameObject("Ending").AddComponent<NLOEndingManager>();
+        ending.spawner = spawner;
+        ending.levelDuration = 2.5f;
+        ending.endingPanel = Hidden("EndingPanel");
+
+        ending.BeginLevelTimer();
+        Host.Run(2.4f);
+        Assert.Equal(2, Object.FindObjectsByType<FlyingEnemy>(FindObjectsSortMode.None).Length);
+        Assert.False(ending.endingPanel.activeSelf);
+
+        Host.Run(0.2f);
+        Assert.True(ending.endingPanel.activeSelf);
+        Host.Run(2f);
+        Assert.Empty(Object.FindObjectsByType<FlyingEnemy>(FindObjectsSortMode.None));
+    }
+}
