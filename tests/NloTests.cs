@@ -22,6 +22,59 @@ public class NloTests : SceneTest
         Assert.Equal(0f, nlo.transform.position.y, 3);
     }
 
+    static Transform Point(float x, float y)
+    {
+        var point = new GameObject("Point").transform;
+        point.position = new Vector3(x, y);
+        return point;
+    }
+
+    [Fact]
+    public void Boarding_HidesThePlayer_FliesTheNloUpAndIntoTheTeleporter_ThenHandsOverControl()
+    {
+        Ground();
+        GameObject player = Player();
+        GameObject nlo = Box("NLO", 3f, 1f);
+        nlo.AddComponent<Rigidbody2D>().isKinematic = true;
+        nlo.AddComponent<Teleportable2D>();
+        nlo.AddComponent<NLOController>();
+        var teleporter = Box("Teleporter", 10f, 6f, trigger: true).AddComponent<Teleporter2D>();
+        Host.Set(teleporter, "destination", Point(30f, 6f));
+        var ending = new GameObject("Ending").AddComponent<NLOEndingManager>();
+        ending.endingPanel = Hidden("EndingPanel");
+        ending.levelDuration = 1f;
+        var board = Box("Boarding", 1.5f, 1f, trigger: true).AddComponent<NLOEntryTrigger>();
+        board.playerObject = player;
+        board.playerMovement = player.AddComponent<PlayerMovement>();
+        board.nlo = nlo;
+        board.playerTextLives = new GameObject("PlayerLivesText");
+        board.nloTextLives = Hidden("NLOLivesText");
+        board.flyUpTarget = Point(3f, 6f);
+        board.teleportTarget = Point(10f, 6f);
+        board.vcam = new GameObject("Camera").AddComponent<Unity.Cinemachine.CinemachineCamera>();
+        board.teleporter = teleporter;
+        board.endingManager = ending;
+
+        Hold(KeyCode.D, 0.2f);
+        Assert.False(player.activeSelf);
+        Assert.False(board.playerTextLives.activeSelf);
+        Assert.True(board.nloTextLives.activeSelf);
+        Assert.Same(nlo.transform, board.vcam.Follow);
+
+        Host.Run(1f);
+        Assert.Equal(6f, nlo.transform.position.y, 3);
+        Assert.Equal(3f, nlo.transform.position.x, 3);
+        Assert.True(ending.endingPanel.activeSelf);
+        Host.Run(0.9f);
+        Assert.Equal(3f, nlo.transform.position.x, 3);
+        Host.Run(1f);
+        Assert.Equal(30f, nlo.transform.position.x, 3);
+        Assert.Equal(6.25f, nlo.transform.position.y, 3);
+
+        Hold(KeyCode.D, 0.2f);
+        Assert.Equal(31f, nlo.transform.position.x, 3);
+    }
+
     static FlyingEnemySpawner Spawner(GameObject nlo)
     {
         GameObject prefab = Hidden("FlyingEnemy");

@@ -3,6 +3,157 @@ using Xunit;
 
 public class PlayerTests : SceneTest
 {
+    static PlayerMovement Walker(GameObject player) => Add<PlayerMovement>(player, ("audioSource", player.AddComponent<AudioSource>()),
+        ("jumpClip", Clip("jump")), ("landingClip", Clip("land")), ("footstepClips", new[] { Clip("step") }));
+
+    [Fact]
+    public void WalkAndJump_MovesAtMoveSpeed_RisesAndLandsWithSounds()
+    {
+        Ground();
+        GameObject player = Player();
+        PlayerMovement movement = Walker(player);
+        Host.Run(0.1f);
+        Hold(KeyCode.D, 0.5f);
+        Assert.Equal(5f, movement.HorizontalVelocity, 3);
+        Assert.InRange(player.transform.position.x, 2.3f, 2.5f);
+        Assert.Contains("Sound: step", Output);
+        Hold(KeyCode.A, 0.1f);
+        Assert.Equal(-5f, movement.HorizontalVelocity, 3);
+
+        Host.Press(KeyCode.W);
+        Host.Run(0.3f);
+        Assert.False(movement.IsGrounded);
+        Assert.True(player.transform.position.y > 2f);
+        Assert.Contains("Sound: jump", Output);
+        Host.Run(1.5f);
+        Assert.True(movement.IsGrounded);
+        Assert.Equal(1f, player.transform.position.y, 2);
+        Assert.Contains("Sound: land", Output);
+    }
+
+    [Theory]
+    [InlineData(0.04f, true)]
+    [InlineData(0.3f, false)]
+    public void CoyoteTime_AllowsAJumpJustAfterWalkingOffAnEdge_ButNotLater(float delay, bool jumps)
+    {
+        Ground(0f, 4f);
+        GameObject player = Player(1f);
+        PlayerMovement movement = Walker(player);
+        Host.Run(0.1f);
+        Host.Press(KeyCode.D);
+        while (movement.IsGrounded) Host.Frame(0.02f);
+        Host.Release(KeyCode.D);
+        Host.Run(delay);
+        Host.Press(KeyCode.W);
+        Host.Run(0.04f);
+        Assert.Equal(jumps, movement.VerticalVelocity > 0f);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void DoubleJump_GivesOneExtraJumpInTheAir_OnlyWhenEnabled(bool enabled)
+    {
+        Ground();
+        PlayerMovement movement = Walker(Player());
+        movement.EnableDoubleJump(enabled);
+        Host.Run(0.1f);
+        Host.Press(KeyCode.W);
+        Host.Run(0.3f);
+        Host.Press(KeyCode.W);
+        Host.Run(0.04f);
+        Assert.Equal(enabled, movement.VerticalVelocity > 6f);
+        Host.Press(KeyCode.Space);
+        Host.Run(0.1f);
+        Assert.True(movement.VerticalVelocity < 6f);
+    }
+
+    [Fact]
+    public void Crouch_ShrinksTheColliderOnTheFeet_SlowsAndBlocksJumps_AndStaysUnderACeiling()
+    {
+        Ground();
+        GameObject player = Player();
+        PlayerMovement movement = Walker(player);
+        var box = player.GetComponent<BoxCollider2D>();
+        Host.Run(0.1f);
+        Host.Press(KeyCode.S);
+        Hold(KeyCode.D, 0.2f);
+        Assert.True(movement.IsCrouching);
+        Assert.Equal(1f, box.size.y);
+        Assert.Equal(-0.5f, box.offset.y);
+        Assert.Equal(2.5f, movement.HorizontalVelocity, 3);
+        Hold(KeyCode.W, 0.2f);
+        Assert.True(movement.IsGrounded);
+        Assert.DoesNotContain("Sound: jump", Output);
+
+        GameObject ceiling = Box("Ceiling", player.transform.position.x, 2.5f);
+        Host.Release(KeyCode.S);
+        Host.Run(0.1f);
+        Assert.True(movement.IsCrouching);
+        Object.Destroy(ceiling);
+        Host.Run(0.1f);
+        Assert.False(movement.IsCrouching);
+        Assert.Equal(2f, box.size.y);
+        Assert.Equal(0f, box.offset.y);
+    }
+
+    [Fact]
+    public void ControlLayouts_SwappedTradesKeys_TemporaryNormalLastsRealSeconds_ClimbKeysStay()
+    {
+        Ground();
+        GameObject player = Player();
+        var mode = Add<PlayerControlMode>(player, ("defaultBaseLayout", PlayerControlMode.ControlLayout.Swapped));
+        PlayerMovement movement = Walker(player);
+        Host.Run(0.1f);
+        Hold(KeyCode.A, 0.1f);
+        Assert.Equal(5f, movement.HorizontalVelocity, 3);
+        Hold(KeyCode.W, 0.1f);
+        Assert.True(movement.IsCrouching);
+        Host.Run(0.1f);
+        Hold(KeyCode.S, 0.1f);
+        Assert.False(movement.IsGrounded);
+        Host.Run(1.5f);
+
+        Time.timeScale = 0.5f;
+        mode.ApplyTemporaryNormal(0.5f);
+        Hold(KeyCode.A, 0.2f);
+        Assert.Equal(-5f, movement.HorizontalVelocity, 3);
+        Host.Run(0.3f);
+        Hold(KeyCode.A, 0.1f);
+        Assert.Equal(5f, movement.HorizontalVelocity, 3);
+
+        Host.Press(KeyCode.W);
+        Assert.Equal(1f, mode.GetVerticalInputRaw());
+    }
+
+    [Fact]
+    public void OlderMovement_WalksJumpsDoubleJumps_AndStaysCrouchedUnderAnObstacleTag()
+    {
+        Ground();
+        GameObject player = Player();
+        var movement = player.AddComponent<PlayerMovementBackup>();
+        movement.EnableDoubleJump(true);
+        Host.Run(0.1f);
+        Hold(KeyCode.D, 0.1f);
+        Assert.Equal(5f, movement.HorizontalVelocity, 3);
+        Host.Press(KeyCode.W);
+        Host.Run(0.3f);
+        Assert.False(movement.IsGrounded);
+        Assert.InRange(movement.VerticalVelocity, 3f, 5f);
+        Host.Press(KeyCode.W);
+        Host.Run(0.04f);
+        Assert.True(movement.VerticalVelocity > 6f);
+        Host.Run(2f);
+
+        Host.Press(KeyCode.S);
+        Host.Run(0.1f);
+        Assert.True(movement.IsCrouching);
+        Box("Ceiling", player.transform.position.x, 2.2f, tag: "Ground");
+        Host.Release(KeyCode.S);
+        Host.Run(0.1f);
+        Assert.True(movement.IsCrouching);
+    }
+
     [Fact]
     public void WallClimb_ClimbsAtClimbSpeedWithoutGravity_AndJumpPushesAway()
     {
