@@ -17,7 +17,7 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
     }
 
-    public enum KeyCode { None, Space, Escape, A, D, P, S, W }
+    public enum KeyCode { Space, Escape, A, D, P, S, W }
 
     public static class Input
     {

@@ -115,7 +115,7 @@ public class NloTests : SceneTest
         Assert.True(enemy == null);
         Assert.Equal(1, damage.CurrentLives);
         Assert.Equal("Lives: 1", text.text);
-        Assert.NotEqual(Vector3.zero.ToString(), nlo.transform.position.ToString());
+        Assert.NotEqual(0f, nlo.transform.position.x);
 
         Host.Run(1.2f);
         Assert.Equal(0, damage.CurrentLives);
