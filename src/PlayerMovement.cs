@@ -162,7 +162,6 @@ public class PlayerMovement : MonoBehaviour
         {
             _rb.gravityScale = 1f;
             float currentSpeed = _isCrouching ? crouchSpeed : moveSpeed;
-            // While knockback has control disabled, the push keeps its horizontal velocity.
             if (_control.enabled)
                 _rb.linearVelocity = new Vector2(_inputX * currentSpeed, _rb.linearVelocity.y);
             
