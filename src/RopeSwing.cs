@@ -24,7 +24,7 @@ public class RopeSwing : MonoBehaviour
         if (isSwinging)
         {
             timer += Time.deltaTime;
-            float t = timer / swingDuration;
+            float t = Mathf.Clamp01(timer / swingDuration);
             float swingOffset = Mathf.Sin(t * Mathf.PI) * swingSpeed;
 
             transform.position = Vector3.Lerp(originalPosition, originalPosition + new Vector3(0, swingOffset), t);

@@ -178,10 +178,9 @@ public class LevelTests : SceneTest
         Host.Run(1f);
         Assert.Equal(4.5f, swing.transform.position.y, 2);
         Host.Run(1.1f);
-        float rest = swing.transform.position.y;
-        Assert.InRange(rest, 1.8f, 2f);
+        Assert.Equal(2f, swing.transform.position.y, 3);
         Host.Run(0.5f);
-        Assert.Equal(rest, swing.transform.position.y);
+        Assert.Equal(2f, swing.transform.position.y, 3);
         Assert.Equal(1f, swing.transform.position.x);
     }
 
