@@ -301,10 +301,10 @@ public class PlayerMovementBackup : MonoBehaviour
     private bool CanStandUp()
     {
         // Cast a ray upward from the player's head
-        Vector2 rayOrigin = (Vector2)transform.position + Vector2.up * (crouchColliderHeight / 2f + 0.1f);
+        Vector2 rayOrigin = (Vector2)transform.position + Vector2.up * (_originalColliderOffset.y - _originalColliderHeight / 2f + crouchColliderHeight + 0.01f);
         // Covers the height to be regained above the crouched top, plus the clearance: going from
-        // 2 to 1 tall with 0.2 clearance gives 0.7.
-        float rayDistance = (_originalColliderHeight - crouchColliderHeight) / 2f + standCheckDistance;
+        // 2 to 1 tall with 0.2 clearance gives 1.2.
+        float rayDistance = _originalColliderHeight - crouchColliderHeight + standCheckDistance;
         
         // Only the first hit is tested, so an untagged collider nearer than a tagged obstacle lets
         // the player stand.

@@ -148,7 +148,7 @@ public class PlayerTests : SceneTest
         Host.Press(KeyCode.S);
         Host.Run(0.1f);
         Assert.True(movement.IsCrouching);
-        Box("Ceiling", player.transform.position.x, 2.2f, tag: "Ground");
+        Box("Plank", player.transform.position.x, 1.3f, 1f, 0.2f, tag: "Ground");
         Host.Release(KeyCode.S);
         Host.Run(0.1f);
         Assert.True(movement.IsCrouching);
