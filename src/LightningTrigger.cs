@@ -83,7 +83,9 @@ public class LightningTrigger : MonoBehaviour
         {
             // Unscaled so the delay is in real seconds regardless of pause or current time scale.
             slowMotionTimer -= Time.unscaledDeltaTime;
-            if (slowMotionTimer <= 0f)
+            // A frozen game (pause, game over, reward panel) stays frozen; slow motion starts once
+            // it runs again.
+            if (slowMotionTimer <= 0f && Time.timeScale > 0f)
             {
                 Time.timeScale = slowMotionTimeScale;
                 // Scales physics steps with time, for example 0.3 gives 0.006 s, assuming a base
@@ -102,7 +104,8 @@ public class LightningTrigger : MonoBehaviour
     {
         // Realtime wait, because a scaled wait would last longer while time is slowed.
         yield return new WaitForSecondsRealtime(duration);
-        Time.timeScale = 1f;
+        // Time frozen meanwhile is left frozen; resuming sets the time scale back to 1.
+        if (Time.timeScale > 0f) Time.timeScale = 1f;
         Time.fixedDeltaTime = 0.02f;
     }
 }

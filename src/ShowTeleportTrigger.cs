@@ -58,6 +58,8 @@ public class ShowTeleportTrigger : MonoBehaviour
         // Realtime waits, so the delay and duration count real seconds even while the time scale
         // is lowered.
         yield return new WaitForSecondsRealtime(slowMotionDelay);
+        // Waits while the game is frozen (pause, game over, reward panel), so as not to unfreeze it.
+        while (Time.timeScale == 0f) yield return null;
 
         Time.timeScale = slowMotionTimeScale;
         // This keeps the physics steps per real second constant: at 0.3 the step becomes 0.006 s.
@@ -65,7 +67,8 @@ public class ShowTeleportTrigger : MonoBehaviour
 
         yield return new WaitForSecondsRealtime(slowMotionDuration);
 
-        Time.timeScale = 1f;
+        // Time frozen meanwhile is left frozen; resuming sets the time scale back to 1.
+        if (Time.timeScale > 0f) Time.timeScale = 1f;
         Time.fixedDeltaTime = 0.02f;
     }
 }

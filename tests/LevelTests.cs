@@ -76,6 +76,30 @@ public class LevelTests : SceneTest
         Assert.Equal(1, Count("Sound: thunder"));
     }
 
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void SlowMotion_LeavesAPausedGameFrozen_AndStartsOnceItRunsAgain(bool lightning)
+    {
+        Floating(0f, 0f);
+        GameObject zone = Box("Zone", 0f, 0f, trigger: true);
+        if (lightning) zone.AddComponent<LightningTrigger>();
+        else zone.AddComponent<ShowTeleportTrigger>();
+        var manager = new GameObject("GameManager").AddComponent<GameManager>();
+        Host.Frame(0.02f);
+        manager.PauseGame();
+        Host.Run(1.5f);
+        Assert.Equal(0f, Time.timeScale);
+        manager.ResumeGame();
+        Host.Frame(0.02f);
+        Assert.Equal(0.3f, Time.timeScale);
+
+        manager.PauseGame();
+        Host.Run(2.5f);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal(0.02f, Time.fixedDeltaTime);
+    }
+
     static Rope Rope(GameObject end)
     {
         var pivot = new GameObject("Pivot");
