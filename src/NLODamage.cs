@@ -19,8 +19,11 @@ public class NLODamage : MonoBehaviour
 
     public void TakeDamage(int amount = 1)
     {
+        // A destroyed NLO takes no more hits, so onNLODeath fires once.
+        if (currentLives <= 0) return;
+
         currentLives -= amount;
-        // Lives are clamped at zero, but every hit at zero still fires onNLODeath again.
+        // Lives are clamped at zero.
         currentLives = Mathf.Max(0, currentLives);
 
         Debug.Log("NLO took damage! Remaining lives: " + currentLives);

@@ -29,6 +29,9 @@ public class PlayerLives : MonoBehaviour
     /// <summary>Reduces the player's life count by 1 (default).</summary>
     public void LoseLife(int amount = 1)
     {
+        // A dead player takes no more hits, so onPlayerDeath fires once.
+        if (lives <= 0) return;
+
         lives -= amount;
         // Lives are clamped at 0 and never go negative.
         lives = Mathf.Max(0, lives);
@@ -43,7 +46,7 @@ public class PlayerLives : MonoBehaviour
             flicker.TriggerFlicker();
         }
 
-        // Fires on every hit that leaves lives at 0, including further hits after death.
+        // Fires on the hit that brings lives to 0.
         if (lives <= 0)
         {
             onPlayerDeath?.Invoke();

@@ -122,6 +122,8 @@ public class NloTests : SceneTest
         Assert.True(manager.gameOverPanel.activeSelf);
         Assert.Equal(0f, Time.timeScale);
         Assert.False(text.gameObject.activeSelf);
+        damage.TakeDamage();
+        Assert.Equal(1, Count("Game Over!"));
 
         damage.AddLife(5);
         Assert.Equal(2, damage.CurrentLives);
