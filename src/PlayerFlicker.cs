@@ -57,6 +57,9 @@ public class PlayerFlicker : MonoBehaviour
             
             yield return new WaitForSeconds(shakeInterval);
             elapsed += shakeInterval;
+            // Follows any movement made during the wait, so the shake does not hold the object in
+            // place.
+            _originalPosition = transform.localPosition - new Vector3(shakeX, shakeY, 0f);
         }
 
         // Reset to original position
@@ -74,8 +77,8 @@ public class PlayerFlicker : MonoBehaviour
             _flickerCoroutine = null;
         }
         
-        // Reset position when disabled
-        transform.localPosition = _originalPosition;
+        // Reset position when disabled mid-shake
+        if (_isFlickering) transform.localPosition = _originalPosition;
         _isFlickering = false;
     }
 }

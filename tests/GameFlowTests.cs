@@ -49,12 +49,19 @@ public class GameFlowTests : SceneTest
         Assert.Equal("Lives: 2", livesUI.livesText.text);
         Assert.False(manager.gameOverPanel.activeSelf);
 
+        Host.Press(KeyCode.D);
+        lives.LoseLife();
+        Host.Run(0.6f);
+        Host.Release(KeyCode.D);
+        Assert.InRange(player.transform.position.x, 2.6f, 3.1f);
+
         lives.LoseLife(5);
         Assert.Equal(0, lives.CurrentLives);
         Assert.True(manager.gameOverPanel.activeSelf);
         Assert.Equal(0f, Time.timeScale);
         Assert.False(livesUI.livesText.gameObject.activeSelf);
-        Assert.Contains("Game Over!", Output);
+        lives.LoseLife();
+        Assert.Equal(1, Count("Game Over!"));
     }
 
     [Fact]
