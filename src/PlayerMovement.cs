@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -41,6 +42,8 @@ public class PlayerMovement : MonoBehaviour
     private float coyoteTimer;
     private float jumpBufferTimer;
     private Rigidbody2D _rb;
+    // The body's configured gravity, given back whenever climbing does not hold it at zero.
+    private float _gravityScale;
     private PlayerControlMode _control;
     private CapsuleCollider2D _capsuleCollider;
     private BoxCollider2D _boxCollider;
@@ -62,6 +65,8 @@ public class PlayerMovement : MonoBehaviour
     [SerializeField] private bool canClimbWalls = true;
 
     private bool _isGrounded = true;
+    // Ground objects touched from above; grounded stays true until the last one is left.
+    private readonly HashSet<GameObject> _groundContacts = new HashSet<GameObject>();
     private ClimbableWall _currentClimbableWall;
     private bool _isClimbing = false;
 
@@ -74,6 +79,7 @@ public class PlayerMovement : MonoBehaviour
     private void Awake()
     {
         _rb = GetComponent<Rigidbody2D>();
+        _gravityScale = _rb.gravityScale;
         _control = GetComponent<PlayerControlMode>();
         if (_control == null)
             _control = gameObject.AddComponent<PlayerControlMode>();
@@ -152,15 +158,19 @@ public class PlayerMovement : MonoBehaviour
             if (_jumpRequested)
             {
                 _isClimbing = false;
-                _rb.gravityScale = 1f;
+                _rb.gravityScale = _gravityScale;
                 // Pushes away from the wall centre at half the jump force sideways.
                 float jumpDirection = transform.position.x < _currentClimbableWall.transform.position.x ? -1f : 1f;
                 _rb.AddForce(new Vector2(jumpDirection * jumpForce * 0.5f, jumpForce), ForceMode2D.Impulse);
+                // The press is used up, so the next step does not spend the double jump on it, and
+                // input is frozen briefly so the sideways push carries the player off the wall.
+                jumpBufferTimer = 0f;
+                StartCoroutine(KnockbackFreeze(0.2f));
             }
         }
         else
         {
-            _rb.gravityScale = 1f;
+            _rb.gravityScale = _gravityScale;
             float currentSpeed = _isCrouching ? crouchSpeed : moveSpeed;
             if (_control.enabled)
                 _rb.linearVelocity = new Vector2(_inputX * currentSpeed, _rb.linearVelocity.y);
@@ -349,6 +359,7 @@ public class PlayerMovement : MonoBehaviour
         {
             if (HasUpwardContact(collision))
             {
+                _groundContacts.Add(collision.gameObject);
                 _isGrounded = true;
                 // Only first ground contact cancels climbing and resets the double jump; Stay only
                 // keeps grounded true.
@@ -375,6 +386,7 @@ public class PlayerMovement : MonoBehaviour
         {
             if (HasUpwardContact(collision))
             {
+                _groundContacts.Add(collision.gameObject);
                 _isGrounded = true;
             }
         }
@@ -393,9 +405,9 @@ public class PlayerMovement : MonoBehaviour
         // Check ground exit
         if (collision.gameObject.CompareTag(groundTag))
         {
-            // Leaving any ground object clears grounded even if another ground collider still
-            // touches; the next Stay contact sets it again.
-            _isGrounded = false;
+            // Grounded only while another ground object is still touched from above.
+            _groundContacts.Remove(collision.gameObject);
+            _isGrounded = _groundContacts.Count > 0;
         }
     }
 
@@ -464,7 +476,7 @@ public class PlayerMovement : MonoBehaviour
     private System.Collections.IEnumerator KnockbackFreeze(float duration)
     {
         // While PlayerControlMode is disabled, FixedUpdate leaves the horizontal velocity to the
-        // knockback push.
+        // knockback or wall-jump push.
         _control.enabled = false;
         yield return new WaitForSeconds(duration);
         _control.enabled = true;

@@ -9,7 +9,8 @@ public class PlayerTests : SceneTest
     [Fact]
     public void WalkAndJump_MovesAtMoveSpeed_RisesAndLandsWithSounds()
     {
-        Ground();
+        Ground(-9.5f, 20f);
+        Ground(10.5f, 20f);
         GameObject player = Player();
         PlayerMovement movement = Walker(player);
         Host.Run(0.1f);
@@ -17,6 +18,7 @@ public class PlayerTests : SceneTest
         Assert.Equal(5f, movement.HorizontalVelocity, 3);
         Assert.InRange(player.transform.position.x, 2.3f, 2.5f);
         Assert.Contains("Sound: step", Output);
+        Assert.DoesNotContain("Sound: land", Output);
         Hold(KeyCode.A, 0.1f);
         Assert.Equal(-5f, movement.HorizontalVelocity, 3);
 
@@ -161,7 +163,9 @@ public class PlayerTests : SceneTest
         Add<ClimbableWall>(Box("Wall", 1.5f, 5f, 2f, 10f), ("climbSpeed", 3f));
         GameObject player = Player();
         var movement = player.AddComponent<PlayerMovement>();
+        movement.EnableDoubleJump(true);
         var body = player.GetComponent<Rigidbody2D>();
+        body.gravityScale = 2f;
         Host.Run(0.1f);
         Host.Press(KeyCode.Space);
         Host.Run(0.3f);
@@ -179,8 +183,14 @@ public class PlayerTests : SceneTest
 
         Host.Run(0.1f);
         Assert.False(movement.IsClimbing);
-        Assert.True(player.transform.position.x < -0.05f);
+        Assert.True(player.transform.position.x < -0.3f);
         Assert.True(movement.VerticalVelocity > 3f);
+        Assert.Equal(2f, body.gravityScale);
+        Host.Release(KeyCode.W);
+        Host.Run(0.3f);
+        Host.Press(KeyCode.Space);
+        Host.Run(0.04f);
+        Assert.True(movement.VerticalVelocity > 6f);
     }
 
     [Fact]
