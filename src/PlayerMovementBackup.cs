@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -56,6 +57,10 @@ public class PlayerMovementBackup : MonoBehaviour
     /// runs.
     /// </summary>
     private bool _isGrounded = true;
+    /// <summary>
+    /// Ground objects touched from above; grounding lasts until the last one is left.
+    /// </summary>
+    private readonly HashSet<GameObject> _groundContacts = new HashSet<GameObject>();
 
     // ========================= Wall Climbing =========================
     [Header("Wall Climbing")]
@@ -67,6 +72,10 @@ public class PlayerMovementBackup : MonoBehaviour
 
     // References
     private Rigidbody2D _rb;
+    /// <summary>
+    /// The body's configured gravity, given back whenever climbing does not hold it at zero.
+    /// </summary>
+    private float _gravityScale;
     private PlayerControlMode _control;
     private CapsuleCollider2D _capsuleCollider;
     private BoxCollider2D _boxCollider;
@@ -99,6 +108,7 @@ public class PlayerMovementBackup : MonoBehaviour
     private void Awake()
     {
         _rb = GetComponent<Rigidbody2D>();
+        _gravityScale = _rb.gravityScale;
         _control = GetComponent<PlayerControlMode>();
         // Added on the spot so input reads never hit a null reference.
         if (_control == null)
@@ -166,7 +176,7 @@ public class PlayerMovementBackup : MonoBehaviour
                 // Climbing is cleared here, but UpdateClimbingState sets it again the next step
                 // while the wall is still touched and vertical input is held.
                 _isClimbing = false;
-                _rb.gravityScale = 1f;
+                _rb.gravityScale = _gravityScale;
                 // Jump away from wall
                 float jumpDirection = transform.position.x < _currentClimbableWall.transform.position.x ? -1f : 1f;
                 _rb.AddForce(new Vector2(jumpDirection * jumpForce * 0.5f, jumpForce), ForceMode2D.Impulse);
@@ -175,7 +185,7 @@ public class PlayerMovementBackup : MonoBehaviour
         else
         {
             // Normal platformer movement
-            _rb.gravityScale = 1f;
+            _rb.gravityScale = _gravityScale;
             
             // Calculate movement speed (reduced when crouching)
             float currentMoveSpeed = _isCrouching ? crouchSpeed : moveSpeed;
@@ -306,18 +316,19 @@ public class PlayerMovementBackup : MonoBehaviour
         // 2 to 1 tall with 0.2 clearance gives 1.2.
         float rayDistance = _originalColliderHeight - crouchColliderHeight + standCheckDistance;
         
-        // Only the first hit is tested, so an untagged collider nearer than a tagged obstacle lets
-        // the player stand.
-        RaycastHit2D hit = Physics2D.Raycast(rayOrigin, Vector2.up, rayDistance);
-        
-        if (hit.collider != null)
+        // Every hit is tested, so an untagged collider nearer than a tagged obstacle does not hide
+        // it.
+        foreach (RaycastHit2D hit in Physics2D.RaycastAll(rayOrigin, Vector2.up, rayDistance))
         {
-            // Check if it's an obstacle tag
-            foreach (string tag in obstacleTags)
+            if (hit.collider != null)
             {
-                if (hit.collider.CompareTag(tag))
+                // Check if it's an obstacle tag
+                foreach (string tag in obstacleTags)
                 {
-                    return false;
+                    if (hit.collider.CompareTag(tag))
+                    {
+                        return false;
+                    }
                 }
             }
         }
@@ -339,6 +350,7 @@ public class PlayerMovementBackup : MonoBehaviour
         if (collision.gameObject.CompareTag(groundTag) && HasUpwardContact(collision))
         {
             // Landing also cancels climbing and makes the double jump available again.
+            _groundContacts.Add(collision.gameObject);
             _isGrounded = true;
             _isClimbing = false;
             _hasDoubleJumped = false; // Reset double jump when grounded
@@ -356,6 +368,7 @@ public class PlayerMovementBackup : MonoBehaviour
 
         if (collision.gameObject.CompareTag(groundTag) && HasUpwardContact(collision))
         {
+            _groundContacts.Add(collision.gameObject);
             _isGrounded = true;
         }
     }
@@ -369,11 +382,12 @@ public class PlayerMovementBackup : MonoBehaviour
             _isClimbing = false;
         }
 
-        // Leaving any ground-tagged object clears grounding, even while another ground contact is
+        // Leaving a ground-tagged object clears grounding only when no other ground contact is
         // still held.
         if (collision.gameObject.CompareTag(groundTag))
         {
-            _isGrounded = false;
+            _groundContacts.Remove(collision.gameObject);
+            _isGrounded = _groundContacts.Count > 0;
         }
     }
 

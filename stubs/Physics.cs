@@ -86,11 +86,14 @@ namespace UnityEngine
             Host.Live<Collider2D>().Where(c => c.enabled && (layerMask & 1 << c.gameObject.layer) != 0);
 
         /// <summary>The nearest box the ray meets within distance; a box holding the origin is met at 0.</summary>
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask = -1)
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask = -1) =>
+            RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
+
+        /// <summary>Every box the ray meets within distance, nearest first.</summary>
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask = -1)
         {
             Vector2 d = direction.normalized;
-            Collider2D nearest = null;
-            float best = distance;
+            var hits = new List<(float at, Collider2D collider)>();
             foreach (Collider2D c in Queryable(layerMask))
             {
                 float enter = 0f, leave = float.MaxValue;
@@ -104,9 +107,9 @@ namespace UnityEngine
                     enter = Mathf.Max(enter, Mathf.Min(a, b));
                     leave = Mathf.Min(leave, Mathf.Max(a, b));
                 }
-                if (met && enter <= leave && enter <= best) { best = enter; nearest = c; }
+                if (met && enter <= leave && enter <= distance) hits.Add((enter, c));
             }
-            return new RaycastHit2D { collider = nearest };
+            return hits.OrderBy(h => h.at).Select(h => new RaycastHit2D { collider = h.collider }).ToArray();
         }
 
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = -1) =>

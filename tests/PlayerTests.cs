@@ -131,8 +131,10 @@ public class PlayerTests : SceneTest
     [Fact]
     public void OlderMovement_WalksJumpsDoubleJumps_AndStaysCrouchedUnderAnObstacleTag()
     {
-        Ground();
+        Ground(-19.5f, 40f);
+        Ground(20.5f, 40f);
         GameObject player = Player();
+        player.GetComponent<Rigidbody2D>().gravityScale = 2f;
         var movement = player.AddComponent<PlayerMovementBackup>();
         movement.EnableDoubleJump(true);
         Host.Run(0.1f);
@@ -141,7 +143,7 @@ public class PlayerTests : SceneTest
         Host.Press(KeyCode.W);
         Host.Run(0.3f);
         Assert.False(movement.IsGrounded);
-        Assert.InRange(movement.VerticalVelocity, 3f, 5f);
+        Assert.InRange(movement.VerticalVelocity, 1f, 2f);
         Host.Press(KeyCode.W);
         Host.Run(0.04f);
         Assert.True(movement.VerticalVelocity > 6f);
@@ -149,7 +151,14 @@ public class PlayerTests : SceneTest
 
         Host.Press(KeyCode.S);
         Host.Run(0.1f);
-        Assert.True(movement.IsCrouching);
+        Host.Press(KeyCode.D);
+        for (int frame = 0; frame < 20; frame++)
+        {
+            Host.Frame(0.02f);
+            Assert.True(movement.IsCrouching);
+        }
+        Host.Release(KeyCode.D);
+        Assert.Equal(2f, player.GetComponent<Rigidbody2D>().gravityScale);
         Box("Plank", player.transform.position.x, 1.3f, 1f, 0.2f, tag: "Ground");
         Host.Release(KeyCode.S);
         Host.Run(0.1f);
