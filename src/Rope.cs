@@ -46,6 +46,10 @@ public class Rope : MonoBehaviour
     private Transform _attachedPlayer;
     private Rigidbody2D _attachedRb;
     /// <summary>
+    /// The attached body's own gravity scale, given back on release.
+    /// </summary>
+    private float _attachedGravityScale;
+    /// <summary>
     /// Grab-point position before the latest physics step, used to rebuild release velocity.
     /// </summary>
     private Vector2 _lastPosition;
@@ -142,6 +146,7 @@ public class Rope : MonoBehaviour
         _attachedRb = rb;
         
         // Disable player's physics
+        _attachedGravityScale = _attachedRb.gravityScale;
         _attachedRb.gravityScale = 0f;
         // Gravity and velocity are cleared so the body does not fight the rope placing it each
         // step.
@@ -174,7 +179,7 @@ public class Rope : MonoBehaviour
         Vector2 velocity = (ropeEndPoint.position - (Vector3)_lastPosition) / Time.fixedDeltaTime;
         
         // Re-enable player's physics
-        _attachedRb.gravityScale = 1f;
+        _attachedRb.gravityScale = _attachedGravityScale;
         // Velocity is the last step's displacement over the fixed step: moving 0.1 units with a
         // 0.02 s step gives 5 units per second.
         _attachedRb.linearVelocity = velocity;

@@ -30,6 +30,7 @@ public class Rope2 : MonoBehaviour
 
     private Transform attachedPlayer;
     private Rigidbody2D attachedRb;
+    private float attachedGravityScale;
     /// <summary>
     /// Rest positions the rope eases back to once the player leaves.
     /// </summary>
@@ -157,6 +158,7 @@ public class Rope2 : MonoBehaviour
         attachedRb = rb;
         
         // Disable gravity AND velocity BEFORE making kinematic
+        attachedGravityScale = attachedRb.gravityScale;
         attachedRb.gravityScale = 0f;
         // Cleared while still dynamic, so the body is left with no velocity when it turns
         // kinematic.
@@ -193,8 +195,8 @@ public class Rope2 : MonoBehaviour
         
         // Re-enable physics FIRST
         attachedRb.isKinematic = false;
-        // Gravity is reset to 1, so any custom gravity scale the player had is not kept.
-        attachedRb.gravityScale = 1f;
+        // The player's own gravity scale from before the grab.
+        attachedRb.gravityScale = attachedGravityScale;
         
         // Apply clamped velocity with upward boost
         attachedRb.linearVelocity = velocity.normalized * speed + new Vector2(0, speed * 0.5f);

@@ -117,6 +117,7 @@ public class LevelTests : SceneTest
         var end = new GameObject("End");
         Rope(end);
         Host.Run(1f);
+        body.gravityScale = 2f;
         player.transform.position = new Vector3(0f, 2f);
         Host.Run(0.1f);
         Assert.Equal(0f, body.gravityScale);
@@ -132,7 +133,7 @@ public class LevelTests : SceneTest
         Vector2 expected = (end.transform.position - before) / 0.02f;
         Host.Press(KeyCode.Space);
         Host.Frame(0.0001f);
-        Assert.Equal(1f, body.gravityScale);
+        Assert.Equal(2f, body.gravityScale);
         Assert.Equal(expected.x, body.linearVelocity.x, 3);
         Assert.Equal(expected.y, body.linearVelocity.y, 3);
     }
@@ -140,10 +141,13 @@ public class LevelTests : SceneTest
     [Fact]
     public void Rope_RefusesARegrabWithinItsCooldown()
     {
-        GameObject player = Floating(0f, 2f);
+        GameObject player = Floating(10f, 2f);
         var end = new GameObject("End");
         Rope(end);
         Host.Run(1.1f);
+        player.GetComponent<Rigidbody2D>().gravityScale = 1f;
+        player.transform.position = end.transform.position;
+        Host.Frame(0.02f);
         Host.Press(KeyCode.W);
         Host.Frame(0.02f);
         Host.Run(0.1f);
