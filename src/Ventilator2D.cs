@@ -36,7 +36,8 @@ public class Ventilator2D : MonoBehaviour
         _audioSource.playOnAwake = false;
         _audioSource.loop = false;
 
-        // Only the height follows effectHeight; the collider width set in the editor is kept.
+        // The height follows effectHeight and the box stands on the base; the collider width set in
+        // the editor is kept.
         UpdateTriggerSize();
     }
 
@@ -53,6 +54,7 @@ public class Ventilator2D : MonoBehaviour
     private void UpdateTriggerSize()
     {
         _triggerCollider.size = new Vector2(_triggerCollider.size.x, effectHeight);
+        _triggerCollider.offset = new Vector2(_triggerCollider.offset.x, effectHeight / 2f);
     }
 
     /// <summary>
@@ -109,7 +111,7 @@ public class Ventilator2D : MonoBehaviour
         Vector3 topPos = basePos + Vector3.up * effectHeight;
         Gizmos.DrawLine(basePos, topPos);
 
-        Vector3 arrowSize = Vector3.one * 0.3f;
+        Vector3 arrowSize = Vector3.up * 0.3f;
         Gizmos.DrawLine(topPos, topPos - arrowSize + Vector3.left * 0.15f);
         Gizmos.DrawLine(topPos, topPos - arrowSize + Vector3.right * 0.15f);
     }

@@ -242,6 +242,10 @@ public class LevelTests : SceneTest
         before = body.linearVelocity.y;
         Host.Frame(0.02f);
         Assert.Equal((40f * 0.875f - 9.81f) * 0.02f, body.linearVelocity.y - before, 2);
+        body.transform.position = new Vector3(0f, 3f);
+        before = body.linearVelocity.y;
+        Host.Frame(0.02f);
+        Assert.Equal((40f * 0.625f - 9.81f) * 0.02f, body.linearVelocity.y - before, 2);
         Assert.InRange(fan.GetComponent<AudioSource>().pitch, 0.9f, 1.1f);
 
         Host.Run(0.24f);
