@@ -30,12 +30,17 @@ public class Teleporter2D : MonoBehaviour
 
     /// <summary>
     /// Static, so it is shared by every teleporter: once double jump is picked, that button stays
-    /// hidden at all portals.
+    /// hidden at all portals. Cleared in OnDestroy, so a reloaded scene's new player can pick it.
     /// </summary>
     private static bool doubleJumpAlreadyChosen = false;
 
     [Header("Events")]
     [SerializeField] public UnityEvent OnTeleportEvent;
+
+    private void OnDestroy()
+    {
+        doubleJumpAlreadyChosen = false;
+    }
 
     void Reset()
     {

@@ -245,22 +245,31 @@ public class GameFlowTests : SceneTest
     }
 
     [Fact]
-    public void PowerUpChoice_OpensAfterARealDelay_RewardsCloseIt_AndDoubleJumpIsOfferedOnce()
+    public void PowerUpChoice_OpensAfterARealDelay_RewardsCloseIt_AndDoubleJumpIsOfferedOncePerLoad()
     {
-        Ground();
-        GameObject player = Player();
-        PlayerLives lives = player.AddComponent<PlayerLives>();
-        var movement = player.AddComponent<PlayerMovement>();
-        player.AddComponent<Teleportable2D>();
-        GameObject panel = Hidden("PowerUps");
-        var extra = Panel("ExtraLifeButton", panel.transform).AddComponent<UnityEngine.UI.Button>();
-        var doubleJump = Panel("DoubleJumpButton", panel.transform).AddComponent<UnityEngine.UI.Button>();
-        var message = new GameObject("Message").AddComponent<TMPro.TextMeshProUGUI>();
-        GameObject start = new GameObject("Start");
-        start.transform.position = new Vector3(-2f, 1f);
-        Teleporter2D teleporter = Teleporter(3f, start.transform, ("showPowerUpChoice", true), ("powerUpUIPanel", panel), ("powerUpMessage", message));
+        PlayerLives lives = null;
+        PlayerMovement movement = null;
+        GameObject panel = null;
+        UnityEngine.UI.Button extra = null, doubleJump = null;
+        TextMeshProUGUI message = null;
         int arrivals = 0;
-        teleporter.OnTeleportEvent.AddListener(() => arrivals++);
+        Host.AddScene(0, () =>
+        {
+            Ground();
+            GameObject player = Player();
+            lives = player.AddComponent<PlayerLives>();
+            movement = player.AddComponent<PlayerMovement>();
+            player.AddComponent<Teleportable2D>();
+            panel = Hidden("PowerUps");
+            extra = Panel("ExtraLifeButton", panel.transform).AddComponent<UnityEngine.UI.Button>();
+            doubleJump = Panel("DoubleJumpButton", panel.transform).AddComponent<UnityEngine.UI.Button>();
+            message = new GameObject("Message").AddComponent<TextMeshProUGUI>();
+            GameObject start = new GameObject("Start");
+            start.transform.position = new Vector3(-2f, 1f);
+            Teleporter(3f, start.transform, ("showPowerUpChoice", true), ("powerUpUIPanel", panel), ("powerUpMessage", message))
+                .OnTeleportEvent.AddListener(() => arrivals++);
+        });
+        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
 
         void Enter()
         {
@@ -295,6 +304,11 @@ public class GameFlowTests : SceneTest
         Host.Run(1.5f);
         Enter();
         Assert.False(doubleJump.gameObject.activeSelf);
+
+        extra.onClick.Invoke();
+        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+        Enter();
+        Assert.True(doubleJump.gameObject.activeSelf);
     }
 
     [Fact]
