@@ -32,8 +32,9 @@ public class BreakableBranch : MonoBehaviour
     {
         _broken = true;
 
-        // Play the sound effect before destroying the branch.
-        _audio.PlayOneShot(_audio.clip);
+        // Played at the branch's position rather than on its own audio source, which is destroyed
+        // with the branch 0.1 seconds later and would cut the sound off.
+        AudioSource.PlayClipAtPoint(_audio.clip, transform.position);
 
         // Remove the branch from the scene.
         Destroy(gameObject, 0.1f);
