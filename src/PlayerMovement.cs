@@ -330,8 +330,8 @@ public class PlayerMovement : MonoBehaviour
     private bool CanStandUp()
     {
         // Raycast upward from the top of the crouched collider to check for ceiling obstruction
-        float feetY = _capsuleCollider != null ? _capsuleCollider.offset.y + (_capsuleCollider.size.y / 2f) : _boxCollider.offset.y + (_boxCollider.size.y / 2f);
-        Vector2 rayStart = (Vector2)transform.position + Vector2.up * feetY;
+        float headY = _capsuleCollider != null ? _capsuleCollider.offset.y + (_capsuleCollider.size.y / 2f) : _boxCollider.offset.y + (_boxCollider.size.y / 2f);
+        Vector2 rayStart = (Vector2)transform.position + Vector2.up * headY;
         // Checks the height regained on standing plus a margin. Example: 2 standing, 1 crouched
         // and 0.2 margin gives 1.2.
         float rayDistance = (_originalColliderHeight - (_capsuleCollider != null ? _capsuleCollider.size.y : _boxCollider.size.y)) + standCheckDistance;
