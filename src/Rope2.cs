@@ -188,7 +188,7 @@ public class Rope2 : MonoBehaviour
         if (attachedPlayer == null || attachedRb == null) return;
         
         // Calculate velocity based on swing motion
-        Vector2 velocity = ((Vector2)ropeEnd.position - (Vector2)lastPlayerPos) / Time.fixedDeltaTime;
+        Vector2 velocity = (ropeEnd.position - lastPlayerPos) / Time.fixedDeltaTime;
         
         // CLAMP velocity to prevent insane speed
         float speed = Mathf.Clamp(velocity.magnitude * jumpForceMultiplier, minJumpForce, maxJumpForce);
